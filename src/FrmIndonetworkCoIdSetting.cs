@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Sunny.UI;
@@ -46,6 +47,61 @@ namespace Obsalin
         private UILabel LblPhoneFormat;
         private UILabel LblFilterPhoneInitial;
         private UIComboBox PhoneFormat;
+
+        private void InitializeComponent()
+        {
+            TabOptions = new TabPage();
+            TabOptions.Controls.AddRange(new Control[]
+            {
+                LblLogin = new UILabel { Left = 15, Top = 15 },
+                LblUsername = new UILabel { Left = 30, Top = 45 },
+                Username = new UITextBox { Left = 170, Top = 42, Width = 220 },
+                LblPassword = new UILabel { Left = 30, Top = 75 },
+                Password = new UITextBox { Left = 170, Top = 72, Width = 220, PasswordChar = '*' },
+                LblOptions = new UILabel { Left = 15, Top = 110 },
+                IsSaveOnlyHasPhone = new UICheckBox { Left = 30, Top = 135, AutoSize = true },
+                LblPhoneFormat = new UILabel { Left = 30, Top = 168, Text = "Phone format" },
+                PhoneFormat = new UIComboBox { Left = 170, Top = 165, Width = 220, DropDownStyle = ComboBoxStyle.DropDownList },
+                LblFilterPhoneInitial = new UILabel { Left = 30, Top = 198, Text = "Phone initials" },
+                FilterPhoneInitial = new UITextBox { Left = 170, Top = 195, Width = 220 },
+                FilterPhoneInitialInfo = new UILabel { Left = 170, Top = 222 },
+                LblInterval = new UILabel { Left = 15, Top = 255 },
+                LblIntervalList = new UILabel { Left = 30, Top = 285 },
+                IntervalListMin = new UITextBox { Left = 170, Top = 282, Width = 50 },
+                uiLabel11 = new UILabel { Left = 225, Top = 285, Text = "-" },
+                IntervalListMax = new UITextBox { Left = 245, Top = 282, Width = 50 },
+                LblSecond1 = new UILabel { Left = 300, Top = 285 },
+                LblIntervalNextPage = new UILabel { Left = 30, Top = 315 },
+                IntervalNextPageMin = new UITextBox { Left = 170, Top = 312, Width = 50 },
+                uiLabel7 = new UILabel { Left = 225, Top = 315, Text = "-" },
+                IntervalNextPageMax = new UITextBox { Left = 245, Top = 312, Width = 50 },
+                LblSecond2 = new UILabel { Left = 300, Top = 315 },
+                LblIntervalDetail = new UILabel { Left = 30, Top = 345 },
+                IntervalDetailMin = new UITextBox { Left = 170, Top = 342, Width = 50 },
+                uiLabel1 = new UILabel { Left = 225, Top = 345, Text = "-" },
+                IntervalDetailMax = new UITextBox { Left = 245, Top = 342, Width = 50 },
+                LblSecond3 = new UILabel { Left = 300, Top = 345 },
+                BtnReset = new UISymbolButton { Left = 170, Top = 380, AutoSize = true }
+            });
+            PhoneFormat.Items.AddRange(new object[] { "99112233", "+976 99112233", "+97699112233" });
+            TabFilters = new TabPage();
+            TabFilters.Controls.AddRange(new Control[]
+            {
+                LblFilterUrls = new UILabel { Left = 15, Top = 15 },
+                FilterUrls = new UITextBox { Left = 15, Top = 40, Size = new Size(440, 330), Multiline = true, ScrollBars = ScrollBars.Vertical }
+            });
+            Tab1 = new UITabControl { Dock = DockStyle.Fill };
+            Tab1.TabPages.AddRange(new[] { TabOptions, TabFilters });
+            Controls.Add(Tab1);
+            Tab1.BringToFront();
+            ClientSize = new Size(480, 480);
+            Load += FrmIndonetworkCoIdSetting_Load;
+            PhoneFormat.SelectedIndexChanged += PhoneFormat_SelectedIndexChanged;
+            FilterPhoneInitial.TextChanged += FilterPhoneInitial_TextChanged;
+            IsSaveOnlyHasPhone.CheckedChanged += IsSaveOnlyHasPhone_CheckedChanged;
+            BtnReset.Click += BtnReset_Click;
+            btnOK.Click += btnOK_Click;
+        }
 
         public FrmIndonetworkCoIdSetting(AppSession session)
         {
