@@ -113,19 +113,20 @@ namespace Obsalin
             timerSaveSetting.Enabled = true;
 
             string url = Program.SiteUrl + Session.Category + "/";
+            string Link(HtmlNode a) => new Uri(new Uri(url), a.GetAttributeValue("href", "")).AbsoluteUri;
             await Wait(Session.Config.IntervalListMin, Session.Config.IntervalListMax);
             while (!Session.IsStopScroll && Session.Targets.Count < Session.TargetLimit)
             {
                 var page = await OpenPage(url);
                 foreach (var a in page?.SelectNodes("//a[contains(@class,'advert__content-title')]") ?? Enumerable.Empty<HtmlNode>())
                 {
-                    var target = new LeadTarget { Url = new Uri(new Uri(url), a.GetAttributeValue("href", "")).AbsoluteUri, Title = a.InnerText.Trim() };
+                    var target = new LeadTarget { Url = Link(a), Title = a.InnerText.Trim() };
                     if (Session.Targets.Count < Session.TargetLimit && !Session.Targets.Any(t => t.Url == target.Url) && !Result.Datas.Any(r => r.Url == target.Url))
                         Session.Targets.Add(target);
                 }
                 var next = page?.SelectSingleNode("//a[@rel='next']");
                 if (next == null) break;
-                url = new Uri(new Uri(url), next.GetAttributeValue("href", "")).AbsoluteUri;
+                url = Link(next);
                 await Wait(Session.Config.IntervalNextPageMin, Session.Config.IntervalNextPageMax);
             }
             if (!Session.IsProcessing) return;
