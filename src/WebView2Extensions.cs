@@ -9,8 +9,13 @@ namespace Obsalin
         {
             foreach (var filter in filters)
                 browser.CoreWebView2.AddWebResourceRequestedFilter(filter, context);
-            browser.CoreWebView2.WebResourceRequested += (s, e) =>
-                e.Response = browser.CoreWebView2.Environment.CreateWebResourceResponse(null, 403, "Blocked", "");
+            browser.CoreWebView2.WebResourceRequested -= Block;
+            browser.CoreWebView2.WebResourceRequested += Block;
+        }
+
+        static void Block(object sender, CoreWebView2WebResourceRequestedEventArgs e)
+        {
+            e.Response = ((CoreWebView2)sender).Environment.CreateWebResourceResponse(null, 403, "Blocked", "");
         }
     }
 }
