@@ -160,6 +160,7 @@ namespace Obsalin
                     FilterUrls.Text = FilterUrls.Text.Left(FilterUrls.Text.Length - 1);
 
                 x = 3;
+                Array.ForEach(new[] { IntervalListMin, IntervalListMax, IntervalNextPageMin, IntervalNextPageMax, IntervalDetailMin, IntervalDetailMax }, t => Convert.ToInt32(t.Text));
                 Session.Config.Username = Username.Text;
                 Session.Config.Password = Password.Text.EncryptRSA("");
                 
@@ -171,11 +172,13 @@ namespace Obsalin
                 Session.Config.IntervalDetailMin = Convert.ToInt32(IntervalDetailMin.Text);
                 Session.Config.IntervalDetailMax = Convert.ToInt32(IntervalDetailMax.Text);
                 Session.Config.FilterUrls = FilterUrls.Text;
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
             }
             catch (Exception ex)
             {
                 App.Debug($"BtnOk_Click ({x}): {ex.Message}", "Eror");
+                DialogResult = DialogResult.None;
+                MessageBox.Show(ex.Message);
             }
         }
 

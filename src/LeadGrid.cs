@@ -18,14 +18,8 @@ namespace Obsalin
             DataSource = Source;
         }
 
-        public void SetDatas(List<Lead> leads)
-        {
-            Source.DataSource = leads;
-        }
+        public void SetDatas(List<Lead> leads) => Source.DataSource = leads;
 
-        public void AddData(Lead lead)
-        {
-            Source.Add(lead);
-        }
+        public void AddData(Lead lead) => Source.Add(lead);
     }
 }

@@ -16,10 +16,7 @@ namespace Obsalin
             Application.Run(new FrmUneguiMn(LoadSession()));
         }
 
-        public static string SessionFile(string code)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, code + ".json");
-        }
+        public static string SessionFile(string code) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, code + ".json");
 
         public static AppSession LoadSession()
         {

@@ -1,5 +1,4 @@
-// Stand-in for Microsoft.Web.WebView2, whose browser can't start under Mono: Navigate fetches the document
-// with WebClient (no rendering, no scripts); only the members this program calls.
+// Stand-in for Microsoft.Web.WebView2 (its browser can't start under Mono): Navigate fetches pages with WebClient.
 using System;
 using System.Collections.Generic;
 using System.IO;

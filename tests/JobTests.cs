@@ -102,20 +102,18 @@ public class JobTests
     }
 
     [Fact]
-    public void OptionsOkKeepsTheFieldsUpToAnIntervalThatIsNoNumber() => OnUi(() =>
+    public void OptionsOkKeepsNothingWhileAnIntervalIsNoNumber() => OnUi(() =>
     {
         var session = NewSession();
         var form = Open(session);
         Options(form, d => { Set(d, "Username", "ann"); Set(d, "Password", "secret"); Set(d, "IntervalListMin", "2"); });
         Assert.Equal(("ann", 2), (session.Config.Username, session.Config.IntervalListMin));
         Assert.NotEqual("secret", session.Config.Password);
-        var error = new StringWriter();
-        Console.SetError(error);
-        string shown = null;
-        Options(form, d => { shown = Get<UITextBox>(d, "Password").Text; Set(d, "IntervalListMin", "3"); Set(d, "IntervalNextPageMin", "x"); Set(d, "IntervalDetailMin", "4"); });
-        Assert.Equal("secret", shown);
-        Assert.Contains("BtnOk_Click (3)", error.ToString());
-        Assert.Equal((3, 0, 0), (session.Config.IntervalListMin, session.Config.IntervalNextPageMin, session.Config.IntervalDetailMin));
+        string shown = null, kept = null;
+        Options(form, d => { shown = Get<UITextBox>(d, "Password").Text; Set(d, "Username", "bob"); Set(d, "IntervalNextPageMin", "x");
+            d.BeginInvoke(new Action(() => Application.OpenForms.OfType<Form>().Last().Close())); // the error shown
+            Get<UISymbolButton>(d, "btnOK").PerformClick(); kept = d.DialogResult + session.Config.Username; Set(d, "IntervalNextPageMin", "3"); });
+        Assert.Equal(("secret", "Noneann", "bob", 3), (shown, kept, session.Config.Username, session.Config.IntervalNextPageMin));
         Options(form, d => Get<UISymbolButton>(d, "BtnReset").PerformClick());
         Assert.Equal(("", 1, 5), (session.Config.Username, session.Config.IntervalListMin, session.Config.IntervalDetailMax));
     });
