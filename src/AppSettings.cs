@@ -29,8 +29,8 @@ namespace Obsalin
 
         public AppSettings()
         {
-            this.PhoneFormat = global::Module1.SERT("", 1546059753);
-            this.FilterPhoneInitial = global::Module1.SERT("", 755937247);
+            this.PhoneFormat = Module1.SERT("", 1546059753);
+            this.FilterPhoneInitial = Module1.SERT("", 755937247);
             this.Username = "";
             this.Password = "";
             this.IsSaveOnlyHasPhone = false;
@@ -40,7 +40,7 @@ namespace Obsalin
             this.IntervalNextPageMax = 5;
             this.IntervalDetailMin = 1;
             this.IntervalDetailMax = 5;
-            this.FilterUrls = global::Module1.SERT("", 614878601);
+            this.FilterUrls = Module1.SERT("", 614878601);
         }
     }
 }
